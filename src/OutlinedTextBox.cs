@@ -1,0 +1,67 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace libPageSorter2
+{
+	public class OutlinedTextBox : TextBox
+	{
+		public static readonly DependencyProperty StrokePenProperty = DependencyProperty.Register(
+			"StrokePen",
+			typeof(Pen),
+			typeof(OutlinedTextBox),
+			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+
+		public Pen StrokePen
+		{
+			get
+			{
+				return (Pen)GetValue(StrokePenProperty);
+			}
+			set
+			{
+				SetValue(StrokePenProperty, value);
+			}
+		}
+
+		private Geometry textGeometry;
+
+		public OutlinedTextBox()
+		{
+			DefaultStyleKey = typeof(OutlinedTextBox);
+			// Mouse input passes through to whatever lies beneath the label.
+			IsHitTestVisible = false;
+		}
+
+		private void UpdateTextGeomentry()
+		{
+			FormattedText unformattedText = new FormattedText(
+				Text,
+				System.Globalization.CultureInfo.CurrentCulture,
+				FlowDirection.LeftToRight,
+				new Typeface(FontFamily, FontStyles.Normal, FontWeights.Medium, FontStretches.Normal),
+				FontSize,
+				Brushes.Black);
+
+			// The geometry is built only when the text changes, so a new FontSize or FontFamily
+			// shows only after the next edit.
+			textGeometry = unformattedText.BuildGeometry(new Point(0, 0));
+
+			InvalidateVisual();
+		}
+
+		protected override void OnTextChanged(TextChangedEventArgs e)
+		{
+			base.OnTextChanged(e);
+
+			UpdateTextGeomentry();
+		}
+
+		protected override void OnRender(DrawingContext drawingContext)
+		{
+			// textGeometry stays null until the first text change, so nothing is drawn before
+			// then. A null StrokePen fills the glyphs with Foreground and draws no outline.
+			drawingContext.DrawGeometry(Foreground, StrokePen, textGeometry);
+		}
+	}
+}
