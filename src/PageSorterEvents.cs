@@ -17,4 +17,8 @@ namespace libPageSorter2
     /// </summary>
     public delegate void LayoutUpdateStarted();
     public delegate void LayoutUpdateCompleted();
+    public delegate void GroupLoaded(GroupId groupId);
+    public delegate void GroupUnloaded(GroupId groupId);
+    public delegate void GroupVisibilityChanged(GroupId groupId, bool isVisible);
+    public delegate void DocumentChanged();
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace libPageSorter2.DataTypes
 {
     public delegate void NotifyPagePropertyEventHandler(object sender, NotifyPagePropertyChangedEventArgs e);
@@ -26,5 +28,44 @@ namespace libPageSorter2.DataTypes
         /// An instance of an identifier used by the application to identify the object
         /// </summary>
         T Id { get; }
+    }
+
+    /// <summary>Identifies a page; ids are equal when their strings are.</summary>
+    public class PageId : Identifier
+    {
+        public PageId(string idString) => IdString = idString;
+        public string IdString { get; }
+        public override bool Equals(object obj) => obj is PageId other && other.IdString == IdString;
+        public override int GetHashCode() => IdString.GetHashCode();
+    }
+
+    /// <summary>Identifies a group; ids are equal when their strings are.</summary>
+    public class GroupId : Identifier
+    {
+        public GroupId(string idString) => IdString = idString;
+        public string IdString { get; }
+        public override bool Equals(object obj) => obj is GroupId other && other.IdString == IdString;
+        public override int GetHashCode() => IdString.GetHashCode();
+    }
+
+    /// <summary>Names the page whose property changed.</summary>
+    public class NotifyPagePropertyChangedEventArgs : EventArgs
+    {
+        public NotifyPagePropertyChangedEventArgs(PageId pageId) => PageId = pageId;
+        public PageId PageId { get; }
+    }
+
+    /// <summary>Names the group whose property changed.</summary>
+    public class NotifyGroupPropertyChangedEventArgs : EventArgs
+    {
+        public NotifyGroupPropertyChangedEventArgs(GroupId groupId) => GroupId = groupId;
+        public GroupId GroupId { get; }
+    }
+
+    /// <summary>Names the page or group that an edit of Groups moved.</summary>
+    public class NotifyItemChangedEventArgs : EventArgs
+    {
+        public NotifyItemChangedEventArgs(Identifier id) => Id = id;
+        public Identifier Id { get; }
     }
 }

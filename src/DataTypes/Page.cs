@@ -1,0 +1,30 @@
+namespace libPageSorter2.DataTypes
+{
+    /// <summary>
+    /// A page of the host's document as the sorter shows it.
+    /// </summary>
+    public class Page : Identified<PageId>
+    {
+        private string title;
+
+        public Page(PageId id, string title)
+        {
+            Id = id;
+            this.title = title;
+        }
+
+        public event NotifyPagePropertyEventHandler PropertyChanged;
+
+        public PageId Id { get; }
+
+        public string Title
+        {
+            get => title;
+            set
+            {
+                title = value;
+                PropertyChanged?.Invoke(this, new NotifyPagePropertyChangedEventArgs(Id));
+            }
+        }
+    }
+}
