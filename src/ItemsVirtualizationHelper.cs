@@ -10,16 +10,15 @@ using Page = libPageSorter2.DataTypes.Page;
 namespace libPageSorter2
 {
     /// <summary>
-    /// Holds the sorter's elements in its panel and tells the listener which pages scroll into and out of view.
+    /// Fills the sorter's panel and tells the listener which pages scroll in and out of view.
     /// </summary>
     public class ItemsVirtualizationHelper : IItemsVirtualizationHelper
     {
         private readonly ScrollViewer scrollViewer;
         private readonly Panel itemsPanel;
         private readonly IVirtualizationEventListener listener;
-        private readonly Dictionary<Type, Delegate> handlers = new Dictionary<Type, Delegate>();
-        private List<PageId> visiblePages = new List<PageId>();
-        private List<GroupId> visibleGroups = new List<GroupId>();
+        private readonly Dictionary<Type, Delegate> handlers = new();
+        private List<object> visible = new();
         private bool paused;
 
         public ItemsVirtualizationHelper(ScrollViewer scrollViewer, Panel itemsPanel, IVirtualizationEventListener listener)
@@ -27,11 +26,8 @@ namespace libPageSorter2
             this.scrollViewer = scrollViewer;
             this.itemsPanel = itemsPanel;
             this.listener = listener;
-            scrollViewer.ScrollChanged += (sender, e) =>
-            {
-                Raise(typeof(ScrollChanged), e);
-                UpdateVisibility();
-            };
+            scrollViewer.ScrollChanged += (sender, e) => Raise(typeof(ScrollChanged), e);
+            scrollViewer.ScrollChanged += (sender, e) => UpdateVisibility();
         }
 
         public void Register(GroupLoaded handler) => Add(handler);
@@ -45,46 +41,25 @@ namespace libPageSorter2
         public void Register(LayoutUpdateStarted handler) => Add(handler);
         public void Register(LayoutUpdateCompleted handler) => Add(handler);
 
-        public bool PageExists(PageId pageId)
-        {
-            return Tags().OfType<Page>().Any(page => page.Id.Equals(pageId));
-        }
+        public bool PageExists(PageId pageId) => Tags().Any(tag => IdOf(tag).Equals(pageId));
 
-        public bool IsPageVisible(PageId pageId)
-        {
-            return visiblePages.Contains(pageId);
-        }
+        public bool IsPageVisible(PageId pageId) => visible.Any(tag => IdOf(tag).Equals(pageId));
 
         public GroupId GetGroup(PageId pageId)
         {
-            Group group = null;
-            foreach (object tag in Tags())
-            {
-                if (tag is Page page && page.Id.Equals(pageId))
-                {
-                    return group?.Id;
-                }
-                group = tag as Group ?? group;
-            }
-            return null;
+            List<object> tags = Tags().ToList();
+            return tags.Take(tags.FindIndex(tag => IdOf(tag).Equals(pageId))).OfType<Group>().LastOrDefault()?.Id;
         }
 
-        public List<PageId> GetVisiblePages(Rect viewPort)
-        {
-            return Tags(viewPort).OfType<Page>().Select(page => page.Id).ToList();
-        }
+        public List<PageId> GetVisiblePages(Rect viewPort) => Tags(viewPort).OfType<Page>().Select(page => page.Id).ToList();
 
         public void Reload(IEnumerable<FrameworkElement> items)
         {
             Raise(typeof(LayoutUpdateStarted));
             paused = true;
-            foreach (object tag in Tags())
-            {
-                Raise(tag is Page ? typeof(PageUnloaded) : typeof(GroupUnloaded), IdOf(tag));
-            }
+            Tags().ToList().ForEach(tag => Raise(tag is Page ? typeof(PageUnloaded) : typeof(GroupUnloaded), IdOf(tag)));
             listener.OnAllUnloaded();
-            visiblePages.Clear();
-            visibleGroups.Clear();
+            visible.Clear();
             itemsPanel.Children.Clear();
             foreach (FrameworkElement item in items)
             {
@@ -100,30 +75,21 @@ namespace libPageSorter2
 
         private void UpdateVisibility()
         {
-            if (paused)
+            List<object> old = visible;
+            visible = paused ? old : Tags(new Rect(scrollViewer.HorizontalOffset, scrollViewer.VerticalOffset, scrollViewer.ViewportWidth, scrollViewer.ViewportHeight)).ToList();
+            foreach (object tag in old.Except(visible).Concat(visible.Except(old)))
             {
-                return;
-            }
-            List<object> tags = Tags(new Rect(scrollViewer.HorizontalOffset, scrollViewer.VerticalOffset, scrollViewer.ViewportWidth, scrollViewer.ViewportHeight)).ToList();
-            List<PageId> oldPages = visiblePages;
-            List<GroupId> oldGroups = visibleGroups;
-            visiblePages = tags.OfType<Page>().Select(page => page.Id).ToList();
-            visibleGroups = tags.OfType<Group>().Select(group => group.Id).ToList();
-            oldPages.Except(visiblePages).ToList().ForEach(listener.OnPageInvisible);
-            foreach (PageId pageId in visiblePages.Except(oldPages).Where(listener.OnPageVisible))
-            {
-                Raise(typeof(ThumbnailUpdated), pageId);
-            }
-            foreach (GroupId groupId in oldGroups.Except(visibleGroups).Concat(visibleGroups.Except(oldGroups)))
-            {
-                Raise(typeof(GroupVisibilityChanged), groupId, visibleGroups.Contains(groupId));
+                Identifier id = IdOf(tag);
+                if (tag is Group)
+                    Raise(typeof(GroupVisibilityChanged), id, visible.Contains(tag));
+                else if (!visible.Contains(tag))
+                    listener.OnPageInvisible((PageId)id);
+                else if (listener.OnPageVisible((PageId)id))
+                    Raise(typeof(ThumbnailUpdated), id);
             }
         }
 
-        private static Identifier IdOf(object tag)
-        {
-            return tag is Page page ? page.Id : ((Group)tag).Id;
-        }
+        internal static Identifier IdOf(object tag) => tag is Page page ? page.Id : ((Group)tag).Id;
 
         private IEnumerable<object> Tags(Rect? viewPort = null)
         {
@@ -137,9 +103,6 @@ namespace libPageSorter2
             handlers[handler.GetType()] = Delegate.Combine(handlers.GetValueOrDefault(handler.GetType()), handler);
         }
 
-        private void Raise(Type kind, params object[] args)
-        {
-            handlers.GetValueOrDefault(kind)?.DynamicInvoke(args);
-        }
+        private void Raise(Type kind, params object[] args) => handlers.GetValueOrDefault(kind)?.DynamicInvoke(args);
     }
 }

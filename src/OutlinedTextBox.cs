@@ -43,8 +43,6 @@ namespace libPageSorter2
 				FontSize,
 				Brushes.Black);
 
-			// The geometry is built only when the text changes, so a new FontSize or FontFamily
-			// shows only after the next edit.
 			textGeometry = unformattedText.BuildGeometry(new Point(0, 0));
 
 			InvalidateVisual();
@@ -55,6 +53,15 @@ namespace libPageSorter2
 			base.OnTextChanged(e);
 
 			UpdateTextGeomentry();
+		}
+
+		protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+		{
+			base.OnPropertyChanged(e);
+			if (e.Property == FontSizeProperty || e.Property == FontFamilyProperty)
+			{
+				UpdateTextGeomentry();
+			}
 		}
 
 		protected override void OnRender(DrawingContext drawingContext)

@@ -2,24 +2,16 @@ using System.Collections.Generic;
 
 namespace libPageSorter2.DataTypes
 {
-    /// <summary>
-    /// A group of the host's document with its pages in document order.
-    /// </summary>
-    public class Group : Identified<GroupId>
+    /// <summary>A group of the host's document with its pages in document order.</summary>
+    public class Group(GroupId id, string title) : Identified<GroupId>
     {
-        private string title;
-
-        public Group(GroupId id, string title)
-        {
-            Id = id;
-            this.title = title;
-        }
+        private string title = title;
 
         public event NotifyGroupPropertyEventHandler PropertyChanged;
 
-        public GroupId Id { get; }
+        public GroupId Id { get; } = id;
 
-        public List<Page> Pages { get; } = new List<Page>();
+        public List<Page> Pages { get; } = new();
 
         public string Title
         {

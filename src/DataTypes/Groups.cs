@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,67 +11,34 @@ namespace libPageSorter2.DataTypes
     {
         public event NotifyItemChangedEventHandler ItemChanged;
 
-        public List<PageId> GetSortedPageIds()
+        public List<PageId> GetSortedPageIds() => this.SelectMany(group => group.Pages).Select(page => page.Id).ToList();
+
+        public Page FindPage(PageId pageId) => this.SelectMany(group => group.Pages).FirstOrDefault(page => page.Id.Equals(pageId));
+
+        public Group FindGroup(GroupId groupId) => Find(group => group.Id.Equals(groupId));
+
+        public void InsertGroup(int index, Group group) => Changed(group.Id, () => Insert(index, group));
+
+        public void RemoveGroup(int index) => Changed(this[index].Id, () => RemoveAt(index));
+
+        public void MoveGroup(int oldIndex, int newIndex) => Changed(this[oldIndex].Id, () => Move(this, oldIndex, this, newIndex));
+
+        public void InsertPage(GroupId groupId, int index, Page page) => Changed(page.Id, () => FindGroup(groupId).Pages.Insert(index, page));
+
+        public void RemovePage(GroupId groupId, uint index) => Changed(FindGroup(groupId).Pages[(int)index].Id, () => FindGroup(groupId).Pages.RemoveAt((int)index));
+
+        public void MovePage(GroupId oldGroupId, uint oldIndex, GroupId newGroupId, uint newIndex) => Changed(FindGroup(oldGroupId).Pages[(int)oldIndex].Id, () => Move(FindGroup(oldGroupId).Pages, (int)oldIndex, FindGroup(newGroupId).Pages, (int)newIndex));
+
+        private static void Move<T>(List<T> from, int oldIndex, List<T> to, int newIndex)
         {
-            return this.SelectMany(group => group.Pages).Select(page => page.Id).ToList();
+            T item = from[oldIndex];
+            from.RemoveAt(oldIndex);
+            to.Insert(newIndex, item);
         }
 
-        public Page FindPage(PageId pageId)
+        private void Changed(Identifier id, Action edit)
         {
-            return this.SelectMany(group => group.Pages).FirstOrDefault(page => page.Id.Equals(pageId));
-        }
-
-        public Group FindGroup(GroupId groupId)
-        {
-            return Find(group => group.Id.Equals(groupId));
-        }
-
-        public void InsertGroup(int index, Group group)
-        {
-            Insert(index, group);
-            OnItemChanged(group.Id);
-        }
-
-        public void RemoveGroup(int index)
-        {
-            GroupId groupId = this[index].Id;
-            RemoveAt(index);
-            OnItemChanged(groupId);
-        }
-
-        public void MoveGroup(int oldIndex, int newIndex)
-        {
-            Group group = this[oldIndex];
-            RemoveAt(oldIndex);
-            Insert(newIndex, group);
-            OnItemChanged(group.Id);
-        }
-
-        public void InsertPage(GroupId groupId, int index, Page page)
-        {
-            FindGroup(groupId).Pages.Insert(index, page);
-            OnItemChanged(page.Id);
-        }
-
-        public void RemovePage(GroupId groupId, uint index)
-        {
-            List<Page> pages = FindGroup(groupId).Pages;
-            PageId pageId = pages[(int)index].Id;
-            pages.RemoveAt((int)index);
-            OnItemChanged(pageId);
-        }
-
-        public void MovePage(GroupId oldGroupId, uint oldIndex, GroupId newGroupId, uint newIndex)
-        {
-            List<Page> pages = FindGroup(oldGroupId).Pages;
-            Page page = pages[(int)oldIndex];
-            pages.RemoveAt((int)oldIndex);
-            FindGroup(newGroupId).Pages.Insert((int)newIndex, page);
-            OnItemChanged(page.Id);
-        }
-
-        private void OnItemChanged(Identifier id)
-        {
+            edit();
             ItemChanged?.Invoke(this, new NotifyItemChangedEventArgs(id));
         }
     }

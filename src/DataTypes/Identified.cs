@@ -30,42 +30,27 @@ namespace libPageSorter2.DataTypes
         T Id { get; }
     }
 
-    /// <summary>Identifies a page; ids are equal when their strings are.</summary>
-    public class PageId : Identifier
+    /// <summary>A page's id.</summary>
+    public record PageId(string IdString) : Identifier;
+
+    /// <summary>A group's id.</summary>
+    public record GroupId(string IdString) : Identifier;
+
+    /// <summary>Names the changed page.</summary>
+    public class NotifyPagePropertyChangedEventArgs(PageId pageId) : EventArgs
     {
-        public PageId(string idString) => IdString = idString;
-        public string IdString { get; }
-        public override bool Equals(object obj) => obj is PageId other && other.IdString == IdString;
-        public override int GetHashCode() => IdString.GetHashCode();
+        public PageId PageId { get; } = pageId;
     }
 
-    /// <summary>Identifies a group; ids are equal when their strings are.</summary>
-    public class GroupId : Identifier
+    /// <summary>Names the changed group.</summary>
+    public class NotifyGroupPropertyChangedEventArgs(GroupId groupId) : EventArgs
     {
-        public GroupId(string idString) => IdString = idString;
-        public string IdString { get; }
-        public override bool Equals(object obj) => obj is GroupId other && other.IdString == IdString;
-        public override int GetHashCode() => IdString.GetHashCode();
+        public GroupId GroupId { get; } = groupId;
     }
 
-    /// <summary>Names the page whose property changed.</summary>
-    public class NotifyPagePropertyChangedEventArgs : EventArgs
+    /// <summary>Names the page or group that an edit moved.</summary>
+    public class NotifyItemChangedEventArgs(Identifier id) : EventArgs
     {
-        public NotifyPagePropertyChangedEventArgs(PageId pageId) => PageId = pageId;
-        public PageId PageId { get; }
-    }
-
-    /// <summary>Names the group whose property changed.</summary>
-    public class NotifyGroupPropertyChangedEventArgs : EventArgs
-    {
-        public NotifyGroupPropertyChangedEventArgs(GroupId groupId) => GroupId = groupId;
-        public GroupId GroupId { get; }
-    }
-
-    /// <summary>Names the page or group that an edit of Groups moved.</summary>
-    public class NotifyItemChangedEventArgs : EventArgs
-    {
-        public NotifyItemChangedEventArgs(Identifier id) => Id = id;
-        public Identifier Id { get; }
+        public Identifier Id { get; } = id;
     }
 }

@@ -1,21 +1,13 @@
 namespace libPageSorter2.DataTypes
 {
-    /// <summary>
-    /// A page of the host's document as the sorter shows it.
-    /// </summary>
-    public class Page : Identified<PageId>
+    /// <summary>A page of the host's document as the sorter shows it.</summary>
+    public class Page(PageId id, string title) : Identified<PageId>
     {
-        private string title;
-
-        public Page(PageId id, string title)
-        {
-            Id = id;
-            this.title = title;
-        }
+        private string title = title;
 
         public event NotifyPagePropertyEventHandler PropertyChanged;
 
-        public PageId Id { get; }
+        public PageId Id { get; } = id;
 
         public string Title
         {
