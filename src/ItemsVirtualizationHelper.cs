@@ -81,11 +81,17 @@ namespace libPageSorter2
             {
                 Identifier id = IdOf(tag);
                 if (tag is Group)
+                {
                     Raise(typeof(GroupVisibilityChanged), id, visible.Contains(tag));
+                }
                 else if (!visible.Contains(tag))
+                {
                     listener.OnPageInvisible((PageId)id);
+                }
                 else if (listener.OnPageVisible((PageId)id))
+                {
                     Raise(typeof(ThumbnailUpdated), id);
+                }
             }
         }
 

@@ -168,7 +168,9 @@ namespace libPageSorter2
 		public void OnPageThumbnailUpdated(PageId pageId)
 		{
 			if (helper.IsPageVisible(pageId))
+			{
 				UpdateThumbnail(pageId);
+			}
 		}
 
 		private void Paint() => Items<Page>().ForEach(tile => tile.Background = selection.Contains(((Page)tile.Tag).Id) ? SystemColors.HighlightBrush : Brushes.Transparent);
@@ -185,9 +187,13 @@ namespace libPageSorter2
 			else if (dragItem.Tag is Page page)
 			{
 				if (!Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
+				{
 					selection.Clear();
+				}
 				if (!selection.Remove(page.Id))
+				{
 					selection.Add(page.Id);
+				}
 				Paint();
 				context.OnSinglePageSelected(page.Id, selection.ToList());
 			}
@@ -250,7 +256,9 @@ namespace libPageSorter2
 		{
 			MenuItem item = new() { Header = strings.GetValueOrDefault(id), IsEnabled = enabled };
 			if (action != null)
+			{
 				item.Click += (sender, e) => action(selection.ToList());
+			}
 			(parent?.Items ?? menu.Items).Add(item);
 			return item;
 		}
@@ -264,9 +272,13 @@ namespace libPageSorter2
 			box.KeyDown += (sender, e) =>
 			{
 				if (e.Key == Key.Enter)
+				{
 					FinalizeTitleUpdate();
+				}
 				else if (e.Key == Key.Escape)
+				{
 					CloseEditor();
+				}
 			};
 			box.LostKeyboardFocus += (sender, e) => FinalizeTitleUpdate();
 			box.Loaded += (sender, e) => box.Focus();
@@ -277,9 +289,13 @@ namespace libPageSorter2
 		{
 			TextBox box = CloseEditor();
 			if (box?.Tag is Page page)
+			{
 				context.RenamePage(page.Id, box.Text);
+			}
 			else if (box?.Tag is Group group)
+			{
 				context.RenameGroup(group.Id, box.Text);
+			}
 		}
 
 		private TextBox CloseEditor()
@@ -369,14 +385,18 @@ namespace libPageSorter2
 		{
 			int index = GetItemFromPoint(x, y);
 			if (index >= 0)
+			{
 				((Grid)Items<Page>()[index].Child).Children.Add(new Image { Source = Bitmap(hbitmap) });
+			}
 			return index;
 		}
 
 		public void EraseItemDropFeedbackOnPage(int pageIndex)
 		{
 			if (Items<Page>().ElementAtOrDefault(pageIndex)?.Child is Grid grid)
+			{
 				grid.Children.OfType<Image>().Skip(1).ToList().ForEach(grid.Children.Remove);
+			}
 		}
 
 		protected override void OnMouseMove(MouseEventArgs e)
@@ -391,9 +411,13 @@ namespace libPageSorter2
 			{
 				dragItem = null;
 				if (item.Tag is Group group)
+				{
 					context.DoDragDropGroup(group.Id);
+				}
 				else
+				{
 					context.DoDragDrop(selection.ToList());
+				}
 			}
 		}
 
