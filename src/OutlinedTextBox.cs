@@ -33,9 +33,9 @@ namespace libPageSorter2
 			IsHitTestVisible = false;
 		}
 
-		private void UpdateTextGeomentry()
+		private void UpdateTextGeometry()
 		{
-			FormattedText unformattedText = new FormattedText(
+			FormattedText formattedText = new FormattedText(
 				Text,
 				System.Globalization.CultureInfo.CurrentCulture,
 				FlowDirection.LeftToRight,
@@ -43,7 +43,7 @@ namespace libPageSorter2
 				FontSize,
 				Brushes.Black);
 
-			textGeometry = unformattedText.BuildGeometry(new Point(0, 0));
+			textGeometry = formattedText.BuildGeometry(new Point(0, 0));
 
 			InvalidateVisual();
 		}
@@ -52,7 +52,7 @@ namespace libPageSorter2
 		{
 			base.OnTextChanged(e);
 
-			UpdateTextGeomentry();
+			UpdateTextGeometry();
 		}
 
 		protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
@@ -60,7 +60,7 @@ namespace libPageSorter2
 			base.OnPropertyChanged(e);
 			if (e.Property == FontSizeProperty || e.Property == FontFamilyProperty)
 			{
-				UpdateTextGeomentry();
+				UpdateTextGeometry();
 			}
 		}
 
