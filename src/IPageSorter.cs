@@ -61,10 +61,7 @@ namespace libPageSorter2
 
         // Drag and drop operations
         bool ShouldInsertAfterPageIndex(int x, int y, int pageIndex);
-        /// <summary>
-        /// The last parameter is named pageIndex but is passed a group index.
-        /// </summary>
-        bool ShouldInsertAfterGroupIndex(int x, int y, int pageIndex);
+        bool ShouldInsertAfterGroupIndex(int x, int y, int groupIndex);
         void UpdatePageDropFeedback(int oldIndex, int newIndex, bool insertAfter);
         void UpdateGroupDropFeedback(int newIndex, bool insertAfter);
         bool DoScroll(int x, int y);
